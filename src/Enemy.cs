@@ -220,9 +220,9 @@ public class Enemy: MonoBehaviour
             PlayerData.Instance.MakeAchievementProgress("crabsKilled", 1);
         }
 
-        // A kill while the enemy is heading to the final waypoint counts as a last-second save,
-        // and so does reaching the end.
-        if(targetWaypoint == waypoints.Count - 1)
+        // A rewarded kill while the enemy is heading to the final waypoint counts as a last-second
+        // save; reaching the end does not.
+        if(givesReward && targetWaypoint == waypoints.Count - 1)
         {
             PlayerData.Instance.MakeAchievementProgress("lastSecondSave", 1);
         }

@@ -122,7 +122,6 @@ public class GameplaySettings : ScriptableObject
 	public BigInteger GetDamageUpgradeCost(long level)
 	{
 		BigInteger cost = damageUpgradeBaseCost;
-		level--;
 		while ((--level) > 0)
 		{
 			cost *= (long)((1 + damageUpgradeMultiplier) * 1000);

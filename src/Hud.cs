@@ -18,6 +18,9 @@ public class Hud : MonoBehaviour, IUIType
 		OnHide.Invoke();
 	}
 
+	public void ShowComplete() { }
+	public void HideComplete() { }
+
 	public bool IsPopup()
 	{
 		return isPopup;

@@ -146,12 +146,9 @@ public class SoundManager : MonoBehaviour {
         PlaySound(soundSettings.collectCoins);
     }
 
-    /// <summary>
-    /// Plays the towerUpgrade clip; upgradeSkill is not used.
-    /// </summary>
     public void PlaySkillUpgrade()
     {
-        PlaySound(soundSettings.towerUpgrade);
+        PlaySound(soundSettings.upgradeSkill);
     }
 
     public void PlayUpgradeTapDamage()

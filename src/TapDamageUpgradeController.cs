@@ -83,9 +83,8 @@ public class TapDamageUpgradeController : MonoBehaviour
 
                 System.TimeSpan timeSpan = resetDate.AddSeconds(upgradeTimeout) - System.DateTime.Now;
 
-                // Above one whole hour the label shows hours and minutes, e.g. 2h15m; at 1h59m
-                // left Hours is 1, so it falls through to minutes and seconds and shows 59m59s.
-                if (timeSpan.Hours > 1)
+                // From one whole hour on the label shows hours and minutes, e.g. 1h59m.
+                if (timeSpan.Hours >= 1)
                 {
                     timerText.text = timeSpan.Hours.ToString() + "h" + timeSpan.Minutes.ToString() + "m";
                 }

@@ -249,9 +249,9 @@ public class TapManager : MonoBehaviour
                 }
             }
 
-            // Runs inside the loop after each collider, so enemies left out of this tap have their
+            // Runs once, after the tap's last collider, so enemies left out of this tap have their
             // streak reset to zero and are dropped from lastTapped.
-            if (newlyTapped.Count > 0)
+            if (hit == hits[hits.Length - 1] && newlyTapped.Count > 0)
             {
                 lastTapped.RemoveAll(e =>
                 {

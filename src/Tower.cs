@@ -112,6 +112,7 @@ public class Tower : MonoBehaviour
         soundManager = FindObjectOfType<SoundManager>();
 
         OnTowerFired.AddListener(gameManager.TowerFired);
+        OnDragEnded.AddListener(() => gameManager.SetSelectedTower(this));
 
         OnFire.AddListener(PlayFireSound);
 
@@ -325,7 +326,7 @@ public class Tower : MonoBehaviour
         Collider2D col = Physics2D.OverlapPoint(pos2D);
         if (col != null)
         {
-            if (col.GetComponent<Cell>() != null && col.GetComponent<Cell>().type == Map.EnvType.Road && col.GetComponentInChildren<Tower>() == null)
+            if (col.GetComponent<Cell>() != null && col.GetComponent<Cell>().type == CellType.EMPTY && col.GetComponentInChildren<Tower>() == null)
             {
                 transform.position = col.transform.position;
             }
@@ -373,7 +374,7 @@ public class Tower : MonoBehaviour
         if (col != null)
         {
             DrawRange(true);
-            if (col.GetComponent<Cell>() != null && col.GetComponent<Cell>().type == Map.EnvType.Road && col.GetComponentInChildren<Tower>() == null)
+            if (col.GetComponent<Cell>() != null && col.GetComponent<Cell>().type == CellType.EMPTY && col.GetComponentInChildren<Tower>() == null)
             {
                 // worldPositionStays is false and the local position is zeroed, so the tower sits
                 // exactly on the cell's origin.
@@ -574,11 +575,11 @@ public class Tower : MonoBehaviour
                     }
                 });
                 break;
-            case Towers.TargetingMode.FirstEnemy:
+            case Towers.TargetingMode.LastEnemy:
                 // Takes the last element, which is the enemy farthest from the chest.
                 target = enemiesInRange[enemiesInRange.Count - 1];
                 break;
-            case Towers.TargetingMode.LastEnemy:
+            case Towers.TargetingMode.FirstEnemy:
                 target = enemiesInRange[0];
                 break;
         }

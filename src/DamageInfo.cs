@@ -1,0 +1,6 @@
+public struct DamageInfo
+{
+    public BigInteger value;
+    public bool critical;
+    public DamageSource source;
+}

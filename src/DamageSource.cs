@@ -1,0 +1,1 @@
+public enum DamageSource { Tap, Tower }

@@ -1,0 +1,1 @@
+public enum ProjectileType { Normal, Frost, Regular = Normal, Icy = Frost }

@@ -1,0 +1,5 @@
+public struct WaveInfo
+{
+    public BigInteger enemyHP;
+    public BigInteger enemyReward;
+}
