@@ -210,7 +210,8 @@ public static class Scenes
         s.upgradeValue = Text(name + "Upgrade", row);
         s.upgradeCost = Text(name + "Cost", row);
         s.icon = UI(name + "Icon", row);
-        Btn(name + "Button", row, s.Upgrade);
+        // The skill's button also hands the new level on to the taps, as the scene's button does.
+        Btn(name + "Button", row, s.Upgrade).onClick.AddListener(() => Object.FindObjectOfType<TapManager>().UpdateTapData());
         return s;
     }
 
