@@ -6,9 +6,8 @@ namespace UnityEngine
 {
     public abstract class Collider2D : Behaviour
     {
-        public Vector2 offset;
-        protected Vector2 center => (Vector2)transform.position + offset;
-        // No scale or rotation: the shape sits at transform.position + offset.
+        // No offset, scale or rotation: the shape sits at transform.position.
+        protected Vector2 center => transform.position;
         public abstract bool OverlapPoint(Vector2 point);
     }
 
