@@ -89,9 +89,9 @@ public static class Program
         var b = Named<Button>(name);
         var u = Named<UIButton>(name);
         if (b != null && b.interactable)
-            b.onClick.Invoke();
+            Handle(b.onClick.Invoke);
         else if (u != null)
-            u.OnClick.Invoke();
+            Handle(u.OnClick.Invoke);
         else if (b == null)
             Console.WriteLine("no button " + name);
     }
@@ -99,7 +99,20 @@ public static class Program
     static void Each<T>(GameObject g, Action<T> f)
     {
         if (g.GetComponent<T>() is T h)
-            f(h);
+            Handle(() => f(h));
+    }
+
+    // Like the engine's event system, an exception in a UI handler is logged and the player goes on.
+    static void Handle(Action handler)
+    {
+        try
+        {
+            handler();
+        }
+        catch (Exception e)
+        {
+            Debug.LogException(e);
+        }
     }
 
     // A UI drag from the named object to a screen point: down, a short lift, the way to the point, up.

@@ -186,11 +186,17 @@ public static class Scenes
         return g.AddComponent<T>();
     }
 
-    static GameObject TextPrefab<T>(string name) where T : Component
+    // An animation clip of about a second whose event calls the function at its end.
+    static AnimationClip Anim(string name, string function)
+    {
+        return new AnimationClip { name = name, length = 1, function = function };
+    }
+
+    static GameObject TextPrefab<T>(string name, string clip) where T : Component
     {
         var g = Player.Prefab(name);
         g.AddComponent<T>();
-        g.AddComponent<Animator>();
+        g.AddComponent<Animator>().clips.Add(Anim(clip, "ReturnToPool"));
         var t = Go(name + "Label", g.transform);
         t.AddComponent<MeshRenderer>();
         t.AddComponent<TextMeshPro>();
@@ -353,14 +359,15 @@ public static class Scenes
         music.menu = new AudioMixerSnapshot();
         music.noMusic = new AudioMixerSnapshot();
         music.transitionTime = 1;
-        var playerData = Add<PlayerData>("PlayerData");
         var skills = Add<SkillsController>("SkillsController");
         var gm = Add<GameManager>("GameManager");
+        // After the GameManager: its Awake loads the data that PlayerData's OnApplicationPause on waking reads.
+        var playerData = Add<PlayerData>("PlayerData");
         gm.map = map;
         gm.gameplaySettings = s;
         gm.increment = 0.2f;
-        gm.moneyTextPrefab = TextPrefab<GoldTextController>("GoldText");
-        gm.damageTextPrefab = TextPrefab<DamageTextController>("DamageText");
+        gm.moneyTextPrefab = TextPrefab<GoldTextController>("GoldText", "test");
+        gm.damageTextPrefab = TextPrefab<DamageTextController>("DamageText", "damageTextFade");
         var coin = Pickup<CoinController>("Coin", "coin");
         coin.jumpAnim = coin.GetComponentInChildren<Animator>();
         gm.coinPrefab = coin.gameObject;
@@ -598,6 +605,7 @@ public static class Scenes
         tap.stunPrefab.AddComponent<StunController>();
         tap.teleportPrefab = Player.Prefab("Teleport");
         tap.teleportPrefab.AddComponent<TeleportController>();
+        tap.teleportPrefab.AddComponent<Animator>().clips.Add(Anim("teleport", "End"));
 
         // Quests, social (leaderboard), settings (music, sounds, sign-in, cloud save), quit.
         Panel<UIElement>("QuestsPanel", "ShowQuests", "HideQuests");

@@ -61,5 +61,8 @@ namespace UnityEngine
     {
         public static void Log(object message) => Console.Out.WriteLine(message);
         public static void LogError(object message) => Console.Out.WriteLine("Error: " + message);
+
+        // Like the engine, an exception in a script is logged and the player goes on.
+        public static void LogException(Exception e) => LogError(e.GetType().Name + ": " + e.Message + e.StackTrace?.Split('\n')[0]);
     }
 }

@@ -144,17 +144,14 @@ namespace UnityEngine
             return m;
         }
 
-        // Like the engine, an exception in a script is logged and the player goes on.
-        internal static void Log(Exception e) => Debug.LogError(e.GetType().Name + ": " + e.Message + e.StackTrace?.Split('\n')[0]);
-
         internal void Send(string message, params object[] args)
         {
             try { Find(GetType(), message, Type.GetTypeArray(args))?.Invoke(this, BindingFlags.DoNotWrapExceptions, null, args, null); }
-            catch (Exception e) { Log(e); }
+            catch (Exception e) { Debug.LogException(e); }
         }
 
-        // Awake on first activation, then OnEnable/OnDisable as the behaviour becomes active and enabled or not.
-        // Deferred while a scene is built; none for prefabs.
+        // Awake and OnApplicationPause(false) on first activation, then OnEnable/OnDisable as the behaviour becomes
+        // active and enabled or not. Deferred while a scene is built; none for prefabs.
         internal void Refresh()
         {
             if (SceneManager.building || destroyed || !gameObject.inScene) return;
@@ -163,6 +160,7 @@ namespace UnityEngine
             {
                 awoken = true;
                 Send("Awake");
+                Send("OnApplicationPause", false);
             }
             bool should = awoken && !destroyed && isActiveAndEnabled;
             if (should == on) return;

@@ -173,7 +173,7 @@ namespace UnityEngine
             }
             catch (Exception e)
             {
-                MonoBehaviour.Log(e);
+                Debug.LogException(e);
                 return false;
             }
             wait = routine.Current;

@@ -1,5 +1,7 @@
-// Stand-in for the Unity engine: Mesh, Material, MaterialPropertyBlock, renderers, Graphics and Animator (nothing is drawn or animated).
+// Stand-in for the Unity engine: Mesh, Material, MaterialPropertyBlock, renderers, Graphics, AnimationClip and
+// Animator (nothing is drawn or animated).
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -59,11 +61,40 @@ namespace UnityEngine
         public static void DrawMesh(Mesh mesh, Vector3 position, Quaternion rotation, Material material, int layer) { }
     }
 
-    // Holds no clips: Play starts nothing.
-    public class Animator : Behaviour
+    // A clip as the scene's data: its name, its length and the function its animation event calls at its end.
+    public class AnimationClip : Object
+    {
+        public float length;
+        public string function;
+    }
+
+    // Plays clips as data (nothing is animated): Play starts one by name, becoming active starts the first (the
+    // default state), and when a clip's time is up its event sends the function to the object's scripts.
+    public class Animator : MonoBehaviour
     {
         public float speed = 1f;
-        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { }
+        public List<AnimationClip> clips = new List<AnimationClip>();
+        AnimationClip playing;
+        float end;
+
+        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) => Begin(clips.Find(c => c.name == stateName));
         public int GetLayerIndex(string layerName) => layerName == "Base Layer" ? 0 : -1;
+
+        void OnEnable() => Begin(clips.Count > 0 ? clips[0] : null);
+
+        void Begin(AnimationClip clip)
+        {
+            if (clip == null) return;
+            playing = clip;
+            end = Time.time + clip.length;
+        }
+
+        void Update()
+        {
+            if (playing == null || Time.time < end - 1e-4f) return;
+            var clip = playing;
+            playing = null;
+            foreach (var b in gameObject.components.OfType<MonoBehaviour>().ToArray()) b.Send(clip.function);
+        }
     }
 }
