@@ -245,6 +245,7 @@ public class GameManager : MonoBehaviour
 		waveId++;
 		currentSpawnedEnemies.ForEach(e => e.pool.ReturnObject(e.gameObject));
 		currentSpawnedEnemies.Clear();
+		UpdateWaveHp();
 		soundManager.PlayWaveFailed();
 		uiReferences.waveFailedPopup.Show();
 	}

@@ -67,6 +67,7 @@ public class SkillController : MonoBehaviour {
         // Inspector defaults.
         skillData = PlayerData.Instance.AddSkill(skillName, skillData);
         loaded = true;
+        UpdateTexts();
     }
 
     private void UpdateTexts()

@@ -122,6 +122,7 @@ public class TapManager : MonoBehaviour
     public void UpdateDamage()
     {
         damage = gameManager.gameplaySettings.GetDamageForLevel(PlayerData.Instance.DamageLevel);
+        damageUpgradeCost = gameManager.gameplaySettings.GetDamageUpgradeCost(PlayerData.Instance.DamageLevel);
     }
 
     /// <summary>

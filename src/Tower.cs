@@ -211,26 +211,24 @@ public class Tower : MonoBehaviour
     }
 
     /// <summary>
-    /// Applies one cost step to the running total. This matches the last term GetTotalValue adds
-    /// only when towerLevel is still 0, so after upgrades the two can diverge.
+    /// Adds the upgrade just paid, the cost at the level before the new one, to the running total,
+    /// so it stays what GetTotalValue gives for the new level.
     /// </summary>
     private void UpgradeTotalCost()
     {
-        totalValue *= (long)((1f + upgradeMultiplier) * 1000);
-        totalValue /= 1000;
-        totalValue += (long)upgradeBonus;
+        totalValue += GetUpgradeCostForLevel(towerLevel - 1);
     }
 
     /// <summary>
-    /// Sum of the base cost and every per-level cost up to towerLevel. With 100, m 0.5, bonus 10
-    /// and level 2, that is 100 + 160 + 250 = 510.
+    /// Sum of the base cost and the upgrades paid to reach towerLevel (a new tower is level 1).
+    /// With 100, m 0.5, bonus 10 and level 3, that is 100 + 160 + 250 = 510.
     /// </summary>
     private BigInteger GetTotalValue()
     {
         BigInteger cost = baseCost;
         BigInteger loopCost = baseCost;
         long lvl = towerLevel;
-        while (lvl-- > 0)
+        while (--lvl > 0)
         {
             loopCost *= (long)((1f + upgradeMultiplier) * 1000);
             loopCost /= 1000;
