@@ -73,6 +73,7 @@ public class PlayTests
         Assert.Equal(1, (long)Level.Data.GetAchievementValue("lastSecondSave"));
         level.Run("wait 2.5");
         Assert.Equal("Wave failed!", Level.Text("WaveFailedPopupText"));
+        Assert.Equal("0", Level.Text("WaveHP"));
         Assert.Empty(Enemies);
         Assert.Equal(1, (long)Level.Data.GetAchievementValue("lastSecondSave"));
         level.Run("wait 3");
@@ -117,6 +118,9 @@ public class PlayTests
         level.Run("wait 2.5");
         Assert.Equal(205, (long)Level.Data.Coins);
         Assert.Equal("205", Level.Text("CoinsText"));
+        // The texts' clips end a second after they are shown and send them back to their pools.
+        Assert.Contains("GoldTextLabel: +5", level.Run("show"));
+        Assert.DoesNotContain("TextLabel", level.Run("wait 1", "show"));
     }
 
     [Fact]
@@ -178,6 +182,9 @@ public class PlayTests
         Skill("teleportation", 1, 100);
         level.Run(Tap(e));
         Assert.Equal(new Vector3(-5, 6, 0), e.transform.position);
+        Assert.NotNull(Level.Find<TeleportController>());
+        level.Run("wait 1");
+        Assert.Null(Level.Find<TeleportController>());
     }
 
     [Fact]

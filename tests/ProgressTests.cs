@@ -166,6 +166,9 @@ public class ProgressTests
         PlayerPrefs.SetString("lastTimestamp", DateTime.Now.AddDays(-2).ToString());
         level.Run("resume");
         Assert.Equal("1", Ach("daysInARow"));
+        PlayerPrefs.SetString("lastTimestamp", DateTime.Now.AddDays(-1).ToString());
+        level.Restart();
+        Assert.Equal("2", Ach("daysInARow"));
     }
 
     [Fact]
@@ -186,14 +189,21 @@ public class ProgressTests
     public void CloudSaveRestoresTheUploadedProgress()
     {
         using var level = new Level();
-        level.Run("signin Carla", "click SettingsButton", "click LoginButton", "click UploadButton");
+        level.Run("signin Carla", "click SettingsButton", "click LoginButton");
+        // Nothing uploaded yet: the restore's exception is logged and the game goes on.
+        Assert.Contains("Error: KeyNotFoundException", level.Run("click DownloadButton", "click SkillsButton", "click TapDamageButton"));
+        Assert.Equal("180", Level.Data.Coins.ToString());
+        level.Run("click SettingsButton", "click UploadButton");
         Assert.Equal("Saving complete!", Level.Text("CloudSavingText"));
-        level.Run("click SkillsButton", "click stunButton");
+        level.Run("click SkillsButton", "click stunButton", "click TapDamageButton");
         Assert.Equal("260", Level.Data.Rubies.ToString());
+        Assert.Equal("80", Level.Text("stunCost"));
         level.Run("click SettingsButton", "click DownloadButton");
         Assert.Equal("300", Level.Data.Rubies.ToString());
         Assert.Equal(0, Level.Data.GetSkill("stun").level);
         Assert.Equal(0, Level.Named<SkillController>("stun").skillData.level);
+        level.Run("click SkillsButton");
+        Assert.Equal(("0%", "40", "28"), (Level.Text("stunValue"), Level.Text("stunCost"), Level.Text("TapDamageCost")));
     }
 
     [Fact]

@@ -94,10 +94,14 @@ public class TowerPanelTests
         level.Run("click CancelSellButton");
         Level.Data.Coins = 120;
         level.Run("click UpgradeButton", "click UpgradeX1Button", "click CloseUpgradeButton", "click SellButton");
-        Assert.Equal("60", Level.Text("SellValue"));
+        Assert.Equal("110", Level.Text("SellValue"));
+        level.Restart();
+        tower = Level.Named<Tower>("Cannon(Clone)");
+        level.Run("click TowersButton", "tap 0 1.5", "click PropertiesButton", "click SellButton");
+        Assert.Equal("110", Level.Text("SellValue"));
         var output = level.Run("click ConfirmSellButton");
         Assert.Contains("GameEvent TowerSold", output);
-        Assert.Equal(60, (long)Level.Data.Coins);
+        Assert.Equal(110, (long)Level.Data.Coins);
         Assert.False(tower);
         Assert.Empty(Level.Game.currentTowers);
         Assert.Null(Level.Game.selectedTower);
