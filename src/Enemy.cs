@@ -203,10 +203,14 @@ public class Enemy: MonoBehaviour
             DestroyImmediate(gameObject);
         }
         
-        PlayerData.Instance.MakeAchievementProgress("enemiesKilled", 1);
-        if (targetedBy == Towers.TargetType.Air)
+        // Only a kill counts; an enemy reaching the end dies with health left.
+        if (currentHp <= 0)
         {
-            PlayerData.Instance.MakeAchievementProgress("flyingSquashed", 1);
+            PlayerData.Instance.MakeAchievementProgress("enemiesKilled", 1);
+            if (targetedBy == Towers.TargetType.Air)
+            {
+                PlayerData.Instance.MakeAchievementProgress("flyingSquashed", 1);
+            }
         }
 
         // A boss kill counts only when rewarded and only on the player's current wave level.
@@ -215,7 +219,7 @@ public class Enemy: MonoBehaviour
             PlayerData.Instance.MakeAchievementProgress("bossKills", 1);
         }
 
-        if (gemSpawner)
+        if (gemSpawner && currentHp <= 0)
         {
             PlayerData.Instance.MakeAchievementProgress("crabsKilled", 1);
         }
@@ -362,9 +366,10 @@ public class Enemy: MonoBehaviour
         float d = 0;
         // The offsets assume a path layout of about seven waypoints; for example, heading to
         // waypoint 3 at 2 units away gives 13.
-        if (targetWaypoint == 1)
+        // Waypoint 0 is only a target where the enemy already stands (spawned or knocked back).
+        if (targetWaypoint <= 1)
         {
-            d = 24f + Vector2.Distance(transform.position, waypoints[targetWaypoint].transform.position);
+            d = 24f + Vector2.Distance(transform.position, waypoints[1].transform.position);
         }
         else if (targetWaypoint == 2)
         {

@@ -14,11 +14,11 @@ public class GameStart : MonoBehaviour
 	// Start is called before the first frame update
 	void Start()
     {
-		StartCoroutine(LoadYourAsyncScene());
 		isLoading = true;
 		currentValue = 0;
 		timer = 0;
 		target = 100;
+		StartCoroutine(LoadYourAsyncScene());
 	}
 
 	IEnumerator LoadYourAsyncScene()

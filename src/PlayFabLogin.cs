@@ -78,6 +78,14 @@ public class PlayFabLogin : MonoBehaviour
             if (string.IsNullOrEmpty(r.Error))
             {
                 string name = r.ResultDictionary["name"] as string;
+                // Adjusted as UpdateDisplayName stores it, so an unchanged name is not sent again.
+                if (name.Length > 25)
+                {
+                    name = name.Substring(0, 24);
+                }else if(name.Length < 4)
+                {
+                    name = "user" + name;
+                }
                 if (name != current)
                 {
                     UpdateUserTitleDisplayNameRequest req = new UpdateUserTitleDisplayNameRequest();
@@ -202,6 +210,14 @@ public class PlayFabLogin : MonoBehaviour
 
         PlayFabClientAPI.GetUserData(request, r =>
         {
+            // A player who never uploaded has no cloud copy, so the restore fails.
+            if (!r.Data.ContainsKey("playerData"))
+            {
+                FindObjectOfType<UIReferences>().cloudSavingText.text = "Restoring failed!";
+                Invoke("HideSavingText", 2);
+                return;
+            }
+
             Debug.Log(r.Data["playerData"].Value.ToString());
             PlayerData.Instance.LoadPlayerDataFromJson(r.Data["playerData"].Value.ToString());
 

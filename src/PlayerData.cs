@@ -483,7 +483,7 @@ public class PlayerData : MonoBehaviour
             return;
         }
 
-        FileStream file = File.Open(Application.persistentDataPath + "/" + fName, FileMode.Open);
+        using FileStream file = File.Open(Application.persistentDataPath + "/" + fName, FileMode.Open);
 
         string playerData = SaveFileFormat.ReadString(file);
         LoadPlayerDataFromJson(playerData);
@@ -496,9 +496,10 @@ public class PlayerData : MonoBehaviour
         //To Get tower List
 
         GameManager gm = FindObjectOfType<GameManager>();
-        // The tower list is taken from the GameManager at save time, so a scene without one throws
-        // here.
-        currentLevelData.towerList = gm.GetTowerList();
+        // The tower list is taken from the GameManager at save time; a scene without one, or
+        // before a level is loaded, keeps the stored list.
+        if (gm != null && currentLevelData != null)
+            currentLevelData.towerList = gm.GetTowerList();
 
         Stream stream = File.Create(Application.persistentDataPath + "/" + filename);
 
@@ -550,7 +551,7 @@ public class PlayerData : MonoBehaviour
     {
         if (File.Exists(Application.persistentDataPath + "/gamedata.save"))
         {
-            FileStream file = File.Open(Application.persistentDataPath + "/gamedata.save", FileMode.Open);
+            using FileStream file = File.Open(Application.persistentDataPath + "/gamedata.save", FileMode.Open);
 
             var playerData = SaveFileFormat.ReadString(file);
 
@@ -680,7 +681,7 @@ public class PlayerData : MonoBehaviour
         // A zero streak means a first run; the streak starts at one and today is recorded.
         if(GetAchievementValue(AchievementStrings.daysInARow) == 0)
         {
-            PlayerPrefs.SetString("lastTimestamp", System.DateTime.Now.ToString());
+            PlayerPrefs.SetString("lastTimestamp", System.DateTime.Now.ToString("o"));
             SetAchievementValue(AchievementStrings.daysInARow, 1);
         }
     }
@@ -701,12 +702,12 @@ public class PlayerData : MonoBehaviour
             if (last.Date.AddDays(1) == System.DateTime.Now.Date)
             {
                 MakeAchievementProgress(AchievementStrings.daysInARow, 1);
-                PlayerPrefs.SetString("lastTimestamp", System.DateTime.Now.ToString());
+                PlayerPrefs.SetString("lastTimestamp", System.DateTime.Now.ToString("o"));
             }
             else
             {
                 SetAchievementValue(AchievementStrings.daysInARow, 1);
-                PlayerPrefs.SetString("lastTimestamp", System.DateTime.Now.ToString());
+                PlayerPrefs.SetString("lastTimestamp", System.DateTime.Now.ToString("o"));
             }
 
         } else

@@ -38,6 +38,7 @@ public class RenderTextureSave: MonoBehaviour {
         // again.
         RenderTexture.active = null;
         this.GetComponent<Camera>().targetTexture = null;
+        Destroy(renderText);
 
         Color[] pix = readTexture.GetPixels(0, 0, readTexture.width, readTexture.height);
         for (int i = 0; i < pix.Length; i++)
@@ -56,6 +57,7 @@ public class RenderTextureSave: MonoBehaviour {
   
         var bytes = readTexture.EncodeToPNG();
         File.WriteAllBytes(OurTempSquareImageLocation(), bytes);
+        Destroy(readTexture);
 
     }
 

@@ -65,8 +65,8 @@ public class TapDamageUpgradeController : MonoBehaviour
         // We have a saved timer.
         if (timerString != string.Empty)
         {
-            // The saved string was written with DateTime.Now.ToString() in Consume, so it is
-            // parsed with the same current culture.
+            // Consume writes the round-trip form, which parses in any culture; an older save in
+            // the current culture's form parses too.
             System.DateTime resetDate = System.DateTime.Parse(timerString);
             
             System.TimeSpan span = System.DateTime.Now - resetDate;
@@ -119,7 +119,7 @@ public class TapDamageUpgradeController : MonoBehaviour
     public void Consume()
     {
         available = false;
-        PlayerPrefs.SetString(upgradeName, System.DateTime.Now.ToString());
+        PlayerPrefs.SetString(upgradeName, System.DateTime.Now.ToString("o"));
         adsManager.ShowDamageAd();
         OnConsume.Invoke();
         Hide();

@@ -31,9 +31,9 @@ public class TapManager : MonoBehaviour
     /// </summary>
     private List<Enemy> lastTapped;
     /// <summary>
-    /// Damage of the last fiery-fingers hit; it is shared by all enemies, not stored per enemy.
+    /// Damage of each enemy's last fiery-fingers hit.
     /// </summary>
-    private BigInteger prevDamage;
+    private Dictionary<Enemy, BigInteger> prevDamage = new Dictionary<Enemy, BigInteger>();
 
     private int   maxEnemyHits;
     private bool  canCrit;
@@ -350,23 +350,23 @@ public class TapManager : MonoBehaviour
         }
         if (fieryFingers)
         {
-            // The first hit in a streak records the damage; each later hit grows the previous
-            // value by fieryFingersPercentage, e.g. 100 at 10% gives 110, then 121.
+            // The first hit in a streak records the damage; each later hit grows that enemy's
+            // previous value by fieryFingersPercentage, e.g. 100 at 10% gives 110, then 121.
             if (enemy.consecutiveTaps == 0)
             {
-                prevDamage = dmg;
+                prevDamage[enemy] = dmg;
             }
             else
             {
-                dmg = prevDamage * (BigInteger) (long) ((1 + fieryFingersPercentage) * 1000);
+                dmg = prevDamage.GetValueOrDefault(enemy) * (BigInteger) (long) ((1 + fieryFingersPercentage) * 1000);
                 dmg /= (BigInteger) 1000;
 
                 // Forces at least +1 per streak hit so that small damage values, where rounding
                 // would eat the bonus, still grow.
-                if(prevDamage+1 > dmg)
-                    dmg = prevDamage+1;
+                if(prevDamage.GetValueOrDefault(enemy)+1 > dmg)
+                    dmg = prevDamage.GetValueOrDefault(enemy)+1;
 
-                prevDamage = dmg;
+                prevDamage[enemy] = dmg;
             }
         }
         enemy.TakeDamage(dmg, wasCrit, DamageSource.Tap, new Vector2(), wasFrost ? ProjectileType.Icy : ProjectileType.Regular);
@@ -422,7 +422,7 @@ public class TapManager : MonoBehaviour
         stunObj.transform.localPosition = enemy.transform.position + edgeSize;
 
         StunController controller = stunObj.GetComponent<StunController>();
-        controller.Init(pool, 2f);
+        controller.Init(pool, gameManager.gameplaySettings.stunDuration);
     }
 
     public IEnumerator HandleEnemyHit(Enemy enemy, float delay = 0f)

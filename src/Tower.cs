@@ -691,6 +691,9 @@ public class Tower : MonoBehaviour
             circleVerts.Add(q * circleVerts[circleVerts.Count - 1]);
         }
 
+        // Each call makes a new mesh, so the previous one is released.
+        if (rangeMesh != null)
+            Destroy(rangeMesh);
         rangeMesh = new Mesh();
         rangeMesh.vertices = circleVerts.ToArray();
         rangeMesh.triangles = triangles.ToArray();
