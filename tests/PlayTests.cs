@@ -73,6 +73,7 @@ public class PlayTests
         Assert.Equal(1, (long)Level.Data.GetAchievementValue("lastSecondSave"));
         level.Run("wait 2.5");
         Assert.Equal("Wave failed!", Level.Text("WaveFailedPopupText"));
+        Assert.Equal(1, (long)Level.Data.GetAchievementValue("enemiesKilled"));
         Assert.Equal("0", Level.Text("WaveHP"));
         Assert.Empty(Enemies);
         Assert.Equal(1, (long)Level.Data.GetAchievementValue("lastSecondSave"));
@@ -150,7 +151,7 @@ public class PlayTests
         e[1].transform.position = e[0].transform.position;
         level.Run(Tap(e[0]), "wait 0.1", Tap(e[0]), "wait 0.1");
         Assert.All(e, x => Assert.Equal(1, x.consecutiveTaps));
-        Assert.Equal(new long[] { 9, 8 }, e.Select(Hp).OrderDescending());
+        Assert.Equal(new long[] { 9, 9 }, e.Select(Hp));
     }
 
     [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Buffers.Binary;
+using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -35,6 +36,8 @@ public class ProgressTests
     [Fact]
     public void AdUpgradesDamageThenCoolsDownAndRemindsOnPause()
     {
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         using var level = new Level();
         level.Run("click SkillsButton");
         Assert.Equal("Watch Ad", Level.Text("DamageAdTimer"));
@@ -44,12 +47,15 @@ public class ProgressTests
         Assert.Equal("1", Ach("adsWatched"));
         Assert.Equal("1h59m", Level.Text("DamageAdTimer"));
         Assert.False(Level.Named<Button>("WatchAdButton").interactable);
+        // The device's language changes; the saved times still read.
+        CultureInfo.CurrentCulture = new CultureInfo("en-US");
         level.Run("pause");
         var reminder = Assert.Single(NotificationManager.Scheduled);
         Assert.Equal("Free damage upgrade", reminder.Title);
         Assert.InRange(reminder.Delay.TotalMinutes, 119, 120);
-        level.Run("resume");
+        Assert.DoesNotContain("Exception", level.Run("resume", "wait 0.1"));
         Assert.Empty(NotificationManager.Scheduled);
+        Assert.Equal("1h59m", Level.Text("DamageAdTimer"));
         // Under an hour left shows minutes and seconds; a passed cooldown offers the ad again.
         PlayerPrefs.SetString("damageAdUpgrade", DateTime.Now.AddMinutes(-90).ToString());
         level.Run("wait 0.1");
@@ -58,6 +64,7 @@ public class ProgressTests
         level.Run("wait 0.1");
         Assert.Equal("Watch Ad", Level.Text("DamageAdTimer"));
         Assert.True(Level.Named<Button>("WatchAdButton").interactable);
+        CultureInfo.CurrentCulture = culture;
     }
 
     [Fact]
@@ -190,8 +197,11 @@ public class ProgressTests
     {
         using var level = new Level();
         level.Run("signin Carla", "click SettingsButton", "click LoginButton");
-        // Nothing uploaded yet: the restore's exception is logged and the game goes on.
-        Assert.Contains("Error: KeyNotFoundException", level.Run("click DownloadButton", "click SkillsButton", "click TapDamageButton"));
+        // Nothing uploaded yet: the restore fails and its panel goes.
+        level.Run("click DownloadButton");
+        Assert.Equal("Restoring failed!", Level.Text("CloudSavingText"));
+        level.Run("wait 2.1", "click SkillsButton", "click TapDamageButton");
+        Assert.False(Level.Find<UIReferences>().cloudSaveWorking.activeSelf);
         Assert.Equal("180", Level.Data.Coins.ToString());
         level.Run("click SettingsButton", "click UploadButton");
         Assert.Equal("Saving complete!", Level.Text("CloudSavingText"));
@@ -226,7 +236,7 @@ public class ProgressTests
         Assert.Equal(new[] { "1 Boris 5", "2 Carla 4", "3 Anna 3" }, rows);
         Assert.Equal(Color.green, Level.Named<TMPro.TMP_Text>("Row1Name").color);
         Assert.False(Level.Find<LeaderboardController>().infoBoxes[3].activeSelf);
-        Assert.Equal(new Vector2(1, 1 / 3f), Level.Find<LeaderboardController>().scrollRect.normalizedPosition);
+        Assert.Equal(new Vector2(1, 1 - 1 / 3f), Level.Find<LeaderboardController>().scrollRect.normalizedPosition);
     }
 
     static byte[] Snapshot(Level level)
