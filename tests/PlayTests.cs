@@ -12,8 +12,8 @@ public class PlayTests
 {
     static string Tap(Component c) => FormattableString.Invariant($"tap {c.transform.position.x} {c.transform.position.y}");
     static long Hp(Enemy e) => (long)e.currentHp;
-    // Nearest the chest first (one spawned this frame, still at waypoint 0, last).
-    static Enemy[] Enemies => Level.All<Enemy>().OrderBy(e => e.targetWaypoint == 0 ? 99 : e.GetDistanceToChest()).ToArray();
+    // Nearest the chest first.
+    static Enemy[] Enemies => Level.All<Enemy>().OrderBy(e => e.GetDistanceToChest()).ToArray();
 
     // A skill at a level, with its value at that level (100: a certain chance).
     static void Skill(string name, int level, float value)
