@@ -1,5 +1,5 @@
-// Jobs 1-8 played through level1: loading, waves, tapping, tap skills, coins and gems, special enemies,
-// placing towers and towers fighting; the settings formulas and the Enemy.Die mend.
+// Level1 played through: loading, waves, tapping, tap skills, coins and gems, special enemies,
+// placing towers and towers fighting; the settings formulas.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (ENGINE-CORE): Application (data folder from GAME_DATA_PATH, Quit),
+// Stand-in for the Unity engine: Application (data folder from GAME_DATA_PATH, Quit),
 // PlayerPrefs kept in a file there, Debug.
 using System;
 using System.Collections.Generic;

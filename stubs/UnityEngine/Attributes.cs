@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (ENGINE-CORE): inspector attributes, UnityEngine.Events, and the namespaces
+// Stand-in for the Unity engine: inspector attributes, UnityEngine.Events, and the namespaces
 // UnityEngine.AI and UnityEngine.Analytics that src imports but does not use.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (ENGINE-CORE): GameObject, Component, Behaviour and MonoBehaviour (messages
+// Stand-in for the Unity engine: GameObject, Component, Behaviour and MonoBehaviour (messages
 // found by reflection, Invoke, coroutines).
 using System;
 using System.Collections;

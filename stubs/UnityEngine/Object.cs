@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (ENGINE-CORE): Object (a destroyed object equals null; Instantiate, Destroy,
+// Stand-in for the Unity engine: Object (a destroyed object equals null; Instantiate, Destroy,
 // FindObjectOfType(s)), ScriptableObject and Resources.
 using System;
 using System.Collections.Generic;

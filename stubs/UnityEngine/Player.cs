@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (ENGINE-CORE): the player loop (Player, stand-in only), Time, Input, KeyCode,
+// Stand-in for the Unity engine: the player loop (Player, stand-in only), Time, Input, KeyCode,
 // coroutines and their yield instructions, SceneManagement.
 using System;
 using System.Collections;

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (ENGINE-CORE): the serializer's part in AddComponent, CreateInstance and
+// Stand-in for the Unity engine: the serializer's part in AddComponent, CreateInstance and
 // Instantiate (serialized fields created and copied, references into the cloned hierarchy remapped).
 using System;
 using System.Collections;

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (ENGINE-CORE): Transform (hierarchy, positions; rotation and scale do not move
+// Stand-in for the Unity engine: Transform (hierarchy, positions; rotation and scale do not move
 // children) and RectTransform.
 using System.Collections;
 using System.Collections.Generic;
