@@ -39,7 +39,7 @@ public class Enemy: MonoBehaviour
 
     [HideInInspector]
     public ObjectPool pool;
-    [RangeAttribute(0, 500)]
+    [Range(0, 500)]
     public float hpPercentage = 100f;
     protected float speedModifier = 1f;
     protected float bossSpeedModifier = 1f;
@@ -293,7 +293,7 @@ public class Enemy: MonoBehaviour
         waypoints = wp;
         // hpPercentage is scaled by 1000 to keep 3 decimals in integer math; for example, 150% of
         // 200 gives 200*150000/100000 = 300.
-        maxHp = (currentLevelHp * (BigInteger)(long)(hpPercentage * 1000)) / (BigInteger)100000;
+        maxHp = (currentLevelHp * (long)(hpPercentage * 1000)) / 100000;
 
         bossSpeedModifier = 1f;
         gameManager = FindObjectOfType<GameManager>();

@@ -34,7 +34,7 @@ public class GemTextController : MonoBehaviour
 			text = GetComponentInChildren<TextMeshPro>();
 		}
 
-		text.text = "+" + Utils.GetFormattedCost((BigInteger)(long)val);
+		text.text = "+" + Utils.GetFormattedCost((long)val);
 		GetComponent<Animator>().Play("test", GetComponent<Animator>().GetLayerIndex("Base Layer"));
 
 	}

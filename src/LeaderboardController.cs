@@ -68,7 +68,7 @@ public class LeaderboardController : MonoBehaviour
 	{
 		// Guards the division below; with an empty result there is nothing to scroll to.
 		if(totalPlayers > 0)
-			scrollRect.normalizedPosition = new Vector2(1f, 1f - (float)playerPos / (float)totalPlayers) ;
+			scrollRect.normalizedPosition = new Vector2(1f, 1f - (float)playerPos / totalPlayers) ;
 	}
 
 	void Update()

@@ -93,12 +93,12 @@ public class TapManager : MonoBehaviour
     {
         PlayerData.Instance.DamageLevel += 1;
 
-        damage *= (BigInteger) (long) ((1f + gameManager.gameplaySettings.damageMultiplier) * 1000);
-        damage /= (BigInteger) 1000;
-        damage += (BigInteger) gameManager.gameplaySettings.damageBonus;
-        damageUpgradeCost *= (BigInteger)(long)((1f + gameManager.gameplaySettings.damageUpgradeMultiplier) * 1000);
-        damageUpgradeCost /= (BigInteger)1000;
-        damageUpgradeCost += (BigInteger)gameManager.gameplaySettings.damageUpgradeBonus;
+        damage *= (long) ((1f + gameManager.gameplaySettings.damageMultiplier) * 1000);
+        damage /= 1000;
+        damage += gameManager.gameplaySettings.damageBonus;
+        damageUpgradeCost *= (long)((1f + gameManager.gameplaySettings.damageUpgradeMultiplier) * 1000);
+        damageUpgradeCost /= 1000;
+        damageUpgradeCost += gameManager.gameplaySettings.damageUpgradeBonus;
     }
 
     /// <summary>
@@ -108,9 +108,9 @@ public class TapManager : MonoBehaviour
     public BigInteger GetDamageUpgrade()
     {
         BigInteger tmp = damage;
-        tmp *= (BigInteger)(long)(gameManager.gameplaySettings.damageMultiplier * 1000);
-        tmp /= (BigInteger)1000;
-        tmp += (BigInteger)gameManager.gameplaySettings.damageBonus;
+        tmp *= (long)(gameManager.gameplaySettings.damageMultiplier * 1000);
+        tmp /= 1000;
+        tmp += gameManager.gameplaySettings.damageBonus;
         return tmp;
     }
 
@@ -284,8 +284,8 @@ public class TapManager : MonoBehaviour
         tap.transform.SetParent(gameManager.map.coins.transform, false);
         Vector3 pos = location;
         pos.z = 0;
-        tap.GetComponent<SpriteRenderer>().flipX = UnityEngine.Random.Range(0f, 1f) > 0.5f ? true : false;
-        tap.GetComponent<SpriteRenderer>().flipY = UnityEngine.Random.Range(0f, 1f) > 0.5f ? true : false;
+        tap.GetComponent<SpriteRenderer>().flipX = UnityEngine.Random.Range(0f, 1f) > 0.5f;
+        tap.GetComponent<SpriteRenderer>().flipY = UnityEngine.Random.Range(0f, 1f) > 0.5f;
         tap.transform.localPosition = pos;
 
         StartCoroutine(Hide(tap, pool, 0.1f));
@@ -312,8 +312,8 @@ public class TapManager : MonoBehaviour
         //CRIT?
         if (canCrit && UnityEngine.Random.Range(0f, 100f) < critChance)
         {
-            dmg *= (BigInteger) (long) (critValue * 1000f);
-            dmg /= (BigInteger) 1000;
+            dmg *= (long) (critValue * 1000f);
+            dmg /= 1000;
             wasCrit = true;
         }
 
@@ -345,8 +345,8 @@ public class TapManager : MonoBehaviour
 
         if (dealBonusDamage)
         {
-            dmg *= (BigInteger) (long) ((1 + bonusDamagePercentage) * 1000);
-            dmg /= (BigInteger) 1000;
+            dmg *= (long) ((1 + bonusDamagePercentage) * 1000);
+            dmg /= 1000;
         }
         if (fieryFingers)
         {
@@ -358,8 +358,8 @@ public class TapManager : MonoBehaviour
             }
             else
             {
-                dmg = prevDamage.GetValueOrDefault(enemy) * (BigInteger) (long) ((1 + fieryFingersPercentage) * 1000);
-                dmg /= (BigInteger) 1000;
+                dmg = prevDamage.GetValueOrDefault(enemy) * (long) ((1 + fieryFingersPercentage) * 1000);
+                dmg /= 1000;
 
                 // Forces at least +1 per streak hit so that small damage values, where rounding
                 // would eat the bonus, still grow.

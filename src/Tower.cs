@@ -251,7 +251,7 @@ public class Tower : MonoBehaviour
         range += rangeUpgrade;
         MakeCircle(30, range);
 
-        if ((bool)soundManager)
+        if (soundManager)
         {
             soundManager.PlayTowerUpgrade();
         }
@@ -588,8 +588,8 @@ public class Tower : MonoBehaviour
         Vector3 dif = target.transform.position - rotatingPart.transform.position;
 
         // Atan2(x, y) measures the angle from +Y, and rotating about Vector3.back makes positive
-        // angles turn clockwise. 57.29578 converts radians to degrees.
-        float angle = Mathf.Atan2(dif.x, dif.y) * 57.29578f;
+        // angles turn clockwise.
+        float angle = Mathf.Atan2(dif.x, dif.y) * Mathf.Rad2Deg;
 
         targetRotation = Quaternion.AngleAxis(angle, Vector3.back);
 
