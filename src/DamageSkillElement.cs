@@ -55,7 +55,6 @@ public class DamageSkillElement : MonoBehaviour {
         else
         {
             DoozyUI.UIManager.SendGameEvent("ShowNotEnoughCoins");
-            return;
         }
         
     }

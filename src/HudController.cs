@@ -20,17 +20,16 @@ public class HudController : MonoBehaviour
 
 	public Button towersButton;
 
-	bool moveToZero;
+	bool markerMoving;
 
     // Start is called before the first frame update
     void Start()
     {
 		buttons.ForEach(b =>
 		{
-			Button capture = b;
 			b.onClick.AddListener(() =>
 			{
-				MoveMarkerTo(capture);
+				MoveMarkerTo(b);
 			});
 		});
 		MoveMarkerTo(towersButton);
@@ -39,7 +38,7 @@ public class HudController : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-		if (moveToZero)
+		if (markerMoving)
 		{
 			selectedBackground.transform.position = Vector3.Lerp(selectedBackground.transform.position, targetPos, markerMoveSpeed * Time.deltaTime);
 			selectedBackground.GetComponent<RectTransform>().sizeDelta = Vector2.Lerp(selectedBackground.GetComponent<RectTransform>().sizeDelta, targetSize, markerMoveSpeed * Time.deltaTime);
@@ -50,7 +49,7 @@ public class HudController : MonoBehaviour
 	{
 		targetPos = b.gameObject.transform.position;
 		targetSize = b.GetComponent<RectTransform>().sizeDelta;
-		moveToZero = true;
+		markerMoving = true;
 	}
 
 	public void DisableButtons()

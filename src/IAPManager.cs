@@ -60,5 +60,5 @@ public class IAPManager : MonoBehaviour
     {
 		Debug.Log(reason.ToString());
     }
+    #endregion
 }
-#endregion

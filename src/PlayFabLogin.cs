@@ -277,7 +277,7 @@ public class PlayFabLogin : MonoBehaviour
                 request.Statistics = new List<PlayFab.ClientModels.StatisticUpdate>();
                 request.Statistics.Add(stat);
 
-                PlayFabClientAPI.UpdatePlayerStatistics(request, rrresult =>
+                PlayFabClientAPI.UpdatePlayerStatistics(request, updateResult =>
                 {
                     Debug.Log("succes");
                 }, error =>

@@ -409,18 +409,18 @@ public class PlayerData : MonoBehaviour
             {
                 for (int i = 0; i < achievements.list.Count; i++)
                 {
-                    JSONObject achOBj = achievements.list[i];
+                    JSONObject achObj = achievements.list[i];
                     // A string value is parsed as a BigInteger; otherwise the integer form is
                     // used.
-                    if (!string.IsNullOrEmpty(achOBj.list[0].str))
+                    if (!string.IsNullOrEmpty(achObj.list[0].str))
                     {
                         //Big integer
-                        achievementProgress.Add(achOBj.keys[0], new BigInteger(achOBj.list[0].str));
+                        achievementProgress.Add(achObj.keys[0], new BigInteger(achObj.list[0].str));
                     }
                     else
                     {
                         //little integer
-                        achievementProgress.Add(achOBj.keys[0], new BigInteger(achOBj.list[0].i));
+                        achievementProgress.Add(achObj.keys[0], new BigInteger(achObj.list[0].i));
                     }
                 }
             }

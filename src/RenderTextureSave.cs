@@ -64,8 +64,7 @@ public class RenderTextureSave: MonoBehaviour {
     string OurTempSquareImageLocation()
     {
         // The PNG goes into the data folder as p.png and overwrites any earlier capture.
-        var directory = Application.dataPath + "/p.png";
-        return directory;
+        return Application.dataPath + "/p.png";
     }
 
 }

@@ -43,8 +43,7 @@ public class SellTowerController : MonoBehaviour
             gameManager = FindObjectOfType<GameManager>();
         }
 
-        PlayerData pd = PlayerData.Instance;
-        pd.Coins += sellValue;
+        PlayerData.Instance.Coins += sellValue;
 
         // The tower comes out of the list before DeleteTower, and the reference is cleared after.
         gameManager.currentTowers.Remove(gameManager.selectedTower);

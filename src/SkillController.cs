@@ -86,9 +86,9 @@ public class SkillController : MonoBehaviour {
             return;
         }
 
-        long upgradeCostV = skillData.upgradeCosts[Mathf.Min(skillData.level, skillData.values.Count - 1)];
+        long cost = skillData.upgradeCosts[Mathf.Min(skillData.level, skillData.values.Count - 1)];
 
-        upgradeCost.text = Utils.GetFormattedCost(upgradeCostV);
+        upgradeCost.text = Utils.GetFormattedCost(cost);
         // Shows the gain from the next level, for example 5 to 7.5 displays "+2.5".
         upgradeValue.text = "+" + (skillData.values[skillData.level+1] - skillData.values[skillData.level]).ToString() + textSuffix;
     }

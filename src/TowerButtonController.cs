@@ -43,7 +43,7 @@ public class TowerButtonController : MonoBehaviour, IPointerUpHandler, IPointerD
     private Vector2 dragStart;
 
     private bool isScrolling;
-    private bool OnHover;
+    private bool hovering;
     private ScrollRect ScrollRectParent;
 
     public void Awake()
@@ -236,7 +236,7 @@ public class TowerButtonController : MonoBehaviour, IPointerUpHandler, IPointerD
 
     public void OnPointerUp(PointerEventData eventData)
     {
-        if (OnHover)
+        if (hovering)
         {
             OnClick?.Invoke();
         }
@@ -248,12 +248,12 @@ public class TowerButtonController : MonoBehaviour, IPointerUpHandler, IPointerD
 
     public void OnPointerEnter(PointerEventData eventData)
     {
-        OnHover = true;
+        hovering = true;
     }
 
     public void OnPointerExit(PointerEventData eventData)
     {
-        OnHover = false;
+        hovering = false;
     }
 
     public void OnDrag(PointerEventData eventData)
@@ -277,14 +277,14 @@ public class TowerButtonController : MonoBehaviour, IPointerUpHandler, IPointerD
 
         Vector2 delta = eventData.position - dragStart;
 
-        if (Mathf.Abs(delta.x) > scrollLimit && (eventData.position - dragStart).y < 10f)
+        if (Mathf.Abs(delta.x) > scrollLimit && delta.y < 10f)
         {
             isScrolling = true;
         }
 
         // A rise of more than 20 px without having scrolled starts placement; the preview is
         // paused with its first child hidden until it is placed.
-        if (!placing && !isScrolling && (eventData.position - dragStart).y > 20f)
+        if (!placing && !isScrolling && delta.y > 20f)
         {
             FindObjectOfType<MapController>().ShowSelector(true);
 

@@ -55,7 +55,7 @@ public class TowerUpgradeController : MonoBehaviour
         // Tower ID 10 shows the gains panel instead of damage and range, with currentDamage
         // displayed as gains.
         propertiesGoldmine.SetActive(selectedTower.towerID == 10);
-        properties.SetActive(!(selectedTower.towerID == 10));
+        properties.SetActive(selectedTower.towerID != 10);
 
         //Goldmine
         gains.text = selectedTower.currentDamage.ToString();
