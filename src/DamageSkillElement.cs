@@ -46,7 +46,7 @@ public class DamageSkillElement : MonoBehaviour {
             PlayerData.Instance.Coins -= upgrade;
             gameManager.tapDamageManager.UpgradeDamage();
             soundManager.PlayUpgradeTapDamage();
-            PlayerData.Instance.MakeAchievementProgress("damageUpgrades", 1);
+            PlayerData.Instance.MakeAchievementProgress(AchievementStrings.damageUpgrades, 1);
             Init();
             upgradeAnim.DORestart();
             // Scrambles the new value text briefly as a reveal effect.

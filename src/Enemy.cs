@@ -206,29 +206,29 @@ public class Enemy: MonoBehaviour
         // Only a kill counts; an enemy reaching the end dies with health left.
         if (currentHp <= 0)
         {
-            PlayerData.Instance.MakeAchievementProgress("enemiesKilled", 1);
+            PlayerData.Instance.MakeAchievementProgress(AchievementStrings.enemiesKilled, 1);
             if (targetedBy == Towers.TargetType.Air)
             {
-                PlayerData.Instance.MakeAchievementProgress("flyingSquashed", 1);
+                PlayerData.Instance.MakeAchievementProgress(AchievementStrings.flyingSquashed, 1);
             }
         }
 
         // A boss kill counts only when rewarded and only on the player's current wave level.
         if(boss && givesReward && gameManager.currentLevel == PlayerData.Instance.WaveLevel)
         {
-            PlayerData.Instance.MakeAchievementProgress("bossKills", 1);
+            PlayerData.Instance.MakeAchievementProgress(AchievementStrings.bossKills, 1);
         }
 
         if (gemSpawner && currentHp <= 0)
         {
-            PlayerData.Instance.MakeAchievementProgress("crabsKilled", 1);
+            PlayerData.Instance.MakeAchievementProgress(AchievementStrings.crabsKilled, 1);
         }
 
         // A rewarded kill while the enemy is heading to the final waypoint counts as a last-second
         // save; reaching the end does not.
         if(givesReward && targetWaypoint == waypoints.Count - 1)
         {
-            PlayerData.Instance.MakeAchievementProgress("lastSecondSave", 1);
+            PlayerData.Instance.MakeAchievementProgress(AchievementStrings.lastSecondSave, 1);
         }
 
         if(playSound)
@@ -447,7 +447,7 @@ public class Enemy: MonoBehaviour
             Die(true);
             if (dmgSource == DamageSource.Tower)
             {
-                PlayerData.Instance.MakeAchievementProgress("towerKills", 1);
+                PlayerData.Instance.MakeAchievementProgress(AchievementStrings.towerKills, 1);
             }
         }
 
@@ -455,16 +455,16 @@ public class Enemy: MonoBehaviour
         // tower damage.
         if (dmgSource == DamageSource.Tap)
         {
-            PlayerData.Instance.MakeAchievementProgress("tapDamage", val);
+            PlayerData.Instance.MakeAchievementProgress(AchievementStrings.tapDamage, val);
             if (!tapped)
             {
                 tapped = true;
-                PlayerData.Instance.MakeAchievementProgress("enemiesTapped", 1);
+                PlayerData.Instance.MakeAchievementProgress(AchievementStrings.enemiesTapped, 1);
             }
         }
         else
         {
-            PlayerData.Instance.MakeAchievementProgress("towerDamage", val);
+            PlayerData.Instance.MakeAchievementProgress(AchievementStrings.towerDamage, val);
         }
     }
 

@@ -49,22 +49,22 @@ public class GhostController : Enemy
             Die();
             if (dmgSource == DamageSource.Tower)
             {
-                PlayerData.Instance.MakeAchievementProgress("towerKills", 1);
+                PlayerData.Instance.MakeAchievementProgress(AchievementStrings.towerKills, 1);
             }
         }
 
         if (dmgSource == DamageSource.Tap)
         {
-            PlayerData.Instance.MakeAchievementProgress("tapDamage", val);
+            PlayerData.Instance.MakeAchievementProgress(AchievementStrings.tapDamage, val);
             if (!tapped)
             {
                 tapped = true;
-                PlayerData.Instance.MakeAchievementProgress("enemiesTapped", 1);
+                PlayerData.Instance.MakeAchievementProgress(AchievementStrings.enemiesTapped, 1);
             }
         }
         else
         {
-            PlayerData.Instance.MakeAchievementProgress("towerDamage", val);
+            PlayerData.Instance.MakeAchievementProgress(AchievementStrings.towerDamage, val);
         }
     }
 }

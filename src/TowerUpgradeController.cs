@@ -115,10 +115,10 @@ public class TowerUpgradeController : MonoBehaviour
             selectedTower.Upgrade();
             // The stat recorded is one below the new level.
             long currentMax = selectedTower.towerLevel - 1;
-            var bestTower = PlayerData.Instance.GetAchievementValue("maxTowerLevel");
+            var bestTower = PlayerData.Instance.GetAchievementValue(AchievementStrings.maxTowerLevel);
             if (bestTower < currentMax)
             {
-                PlayerData.Instance.SetAchievementValue("maxTowerLevel", currentMax);
+                PlayerData.Instance.SetAchievementValue(AchievementStrings.maxTowerLevel, currentMax);
             }
 
             uiReferences.selectedTowerController.Init(selectedTower);
@@ -152,10 +152,10 @@ public class TowerUpgradeController : MonoBehaviour
                 selectedTower.Upgrade();
             }
             long currentMax = selectedTower.towerLevel - 1;
-            var bestTower = PlayerData.Instance.GetAchievementValue("maxTowerLevel");
+            var bestTower = PlayerData.Instance.GetAchievementValue(AchievementStrings.maxTowerLevel);
             if (bestTower < currentMax)
             {
-                PlayerData.Instance.SetAchievementValue("maxTowerLevel", currentMax);
+                PlayerData.Instance.SetAchievementValue(AchievementStrings.maxTowerLevel, currentMax);
             }
 
             uiReferences.selectedTowerController.Init(selectedTower);
