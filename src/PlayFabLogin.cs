@@ -77,15 +77,8 @@ public class PlayFabLogin : MonoBehaviour
         FB.API("me?fields=name", HttpMethod.GET, delegate (IGraphResult r) {
             if (string.IsNullOrEmpty(r.Error))
             {
-                string name = r.ResultDictionary["name"] as string;
                 // Adjusted as UpdateDisplayName stores it, so an unchanged name is not sent again.
-                if (name.Length > 25)
-                {
-                    name = name.Substring(0, 24);
-                }else if(name.Length < 4)
-                {
-                    name = "user" + name;
-                }
+                string name = AdjustName(r.ResultDictionary["name"] as string);
                 if (name != current)
                 {
                     UpdateUserTitleDisplayNameRequest req = new UpdateUserTitleDisplayNameRequest();
@@ -109,17 +102,7 @@ public class PlayFabLogin : MonoBehaviour
                 {
                     UpdateUserTitleDisplayNameRequest req = new UpdateUserTitleDisplayNameRequest();
 
-                    // Names over 25 characters are cut to their first 24, and names under 4 get a
-                    // "user" prefix, so "Al" becomes "userAl".
-                    if (name.Length > 25)
-                    {
-                        name = name.Substring(0, 24);
-                    }else if(name.Length < 4)
-                    {
-                        name = "user" + name;
-                    }
-
-                    req.DisplayName = name;
+                    req.DisplayName = AdjustName(name);
 
                     PlayFabClientAPI.UpdateUserTitleDisplayName(req, null, null, null, null);
                 }
@@ -133,6 +116,22 @@ public class PlayFabLogin : MonoBehaviour
                 }
             }
         });
+    }
+
+    /// <summary>
+    /// Names over 25 characters are cut to their first 24, and names under 4 get a "user" prefix,
+    /// so "Al" becomes "userAl".
+    /// </summary>
+    private static string AdjustName(string name)
+    {
+        if (name.Length > 25)
+        {
+            name = name.Substring(0, 24);
+        }else if(name.Length < 4)
+        {
+            name = "user" + name;
+        }
+        return name;
     }
 
     private void OnLoginFailure(PlayFabError error)
